@@ -464,8 +464,7 @@ public partial class MainForm : Form
         using var dialog = new FolderBrowserDialog
         {
             Description = T("msg_select_folder"),
-            UseDescriptionForTitle = true,
-            InitialDirectory = Directory.Exists(txtDocumentRoot.Text) ? txtDocumentRoot.Text : string.Empty
+            SelectedPath = Directory.Exists(txtDocumentRoot.Text) ? txtDocumentRoot.Text : string.Empty
         };
 
         if (dialog.ShowDialog(this) == DialogResult.OK)

@@ -198,7 +198,7 @@ public static partial class SvgFlagImageService
             return subpaths;
         }
 
-        var tokens = PathTokenRegex().Matches(value).Select(x => x.Value).ToArray();
+        var tokens = PathTokenRegex().Matches(value).Cast<Match>().Select(x => x.Value).ToArray();
         var index = 0;
         var command = ' ';
         var current = PointF.Empty;
@@ -369,13 +369,11 @@ public static partial class SvgFlagImageService
         return bitmap;
     }
 
-    [GeneratedRegex("[-+]?(?:\\d*\\.)?\\d+")]
-    private static partial Regex NumberRegex();
+    private static Regex NumberRegex() => new("[-+]?(?:\\d*\\.)?\\d+");
 
     /// <summary>
     /// A single letter is a command and anything else is a number. Numbers with exponents, or a
     /// leading dot after a digit as in "1.5.5", are split differently from full SVG parsing.
     /// </summary>
-    [GeneratedRegex("[A-Za-z]|[-+]?(?:\\d*\\.)?\\d+")]
-    private static partial Regex PathTokenRegex();
+    private static Regex PathTokenRegex() => new("[A-Za-z]|[-+]?(?:\\d*\\.)?\\d+");
 }
