@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 using DocumentServer.Windows.Models;
 using DocumentServer.Windows.Services;
 using Timer = System.Windows.Forms.Timer;
@@ -286,10 +287,21 @@ public partial class MainForm : Form
         graphics.FillEllipse(dotBrush, dotRect);
         graphics.DrawEllipse(borderPen, dotRect);
 
-        // Icon.FromHandle does not take ownership of the HICON from GetHicon, so disposing the
-        // returned Icon does not release that handle.
-        return Icon.FromHandle(baseBitmap.GetHicon());
+        // Icon.FromHandle does not own the HICON from GetHicon, so a clone that owns its copy is
+        // returned and the HICON is destroyed (Mono has no DestroyIcon).
+        var handle = baseBitmap.GetHicon();
+        using var handleIcon = Icon.FromHandle(handle);
+        var icon = (Icon)handleIcon.Clone();
+        if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+        {
+            DestroyIcon(handle);
+        }
+
+        return icon;
     }
+
+    [DllImport("user32.dll")]
+    private static extern bool DestroyIcon(IntPtr handle);
 
     private async Task<bool> StartServerAsync()
     {
@@ -663,9 +675,16 @@ public partial class MainForm : Form
         SaveSettings();
         if (_serverHost.IsRunning)
         {
-            // Blocks on the UI thread because FormClosing cannot await; the close must not finish
-            // while the server is still running.
-            _serverHost.StopAsync().GetAwaiter().GetResult();
+            // Blocks on the UI thread because FormClosing cannot await. A stop that fails again is
+            // only logged, so the app still exits and the port is freed with the process.
+            try
+            {
+                _serverHost.StopAsync().GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                _logService.Error("Failed to stop server.", ex);
+            }
         }
 
         // Hiding before disposing keeps the tray from showing a stale icon after the process

@@ -280,8 +280,9 @@ public static partial class SvgFlagImageService
                     if (currentSubpath != null && currentSubpath.Count > 0)
                     {
                         // Closing repeats the first point so DrawLines strokes the final edge back
-                        // to the start.
+                        // to the start, and relative commands that follow start from there.
                         currentSubpath.Add(currentSubpath[0]);
+                        current = currentSubpath[0];
                     }
 
                     break;

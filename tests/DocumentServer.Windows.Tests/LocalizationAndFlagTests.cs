@@ -47,7 +47,7 @@ public class LocalizationAndFlagTests
     }
 
     [Fact]
-    public void MissingFlagGivesPlaceholderAndStrokedPathsAreDrawn()
+    public void MissingFlagGivesPlaceholderAndPathsAreDrawnInPlace()
     {
         using var placeholder = (Bitmap)SvgFlagImageService.Load("missing.svg", new Size(32, 24));
         Assert.Equal(Color.Silver.ToArgb(), placeholder.GetPixel(0, 0).ToArgb());
@@ -55,5 +55,11 @@ public class LocalizationAndFlagTests
 
         using var flag = (Bitmap)SvgFlagImageService.Load("en.svg", new Size(64, 48));
         Assert.Equal(ColorTranslator.FromHtml("#c8102e").ToArgb(), flag.GetPixel(8, 6).ToArgb());
+
+        // After z the pen is back at the subpath's start, so the relative move lands at (16,12).
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "flags", "closed-path.svg"),
+            "<svg><path fill=\"#000000\" d=\"M0 0 h16 v12 h-16 z m16 12 h16 v12 h-16 z\"/></svg>");
+        using var squares = (Bitmap)SvgFlagImageService.Load("closed-path.svg", new Size(32, 24));
+        Assert.Equal(Color.Black.ToArgb(), squares.GetPixel(24, 18).ToArgb());
     }
 }

@@ -59,6 +59,12 @@ public class ServerHostTests : IAsyncLifetime
         Assert.True(items[2].TryGetProperty("etag", out _) && items[2].TryGetProperty("modified_at", out _));
 
         Assert.Equal([1, 2, 3, 4, 5], await _client.GetByteArrayAsync(Url("/files/Reports/q1%20%26%20plan.pdf")));
+        // The file is counted once its bytes are written, which may be just after the client has them.
+        for (var i = 0; i < 50 && _statistics.GetSnapshot(true).FilesServedToday == 0; i++)
+        {
+            await Task.Delay(20);
+        }
+
         var snapshot = _statistics.GetSnapshot(_server.IsRunning);
         Assert.Equal(1, snapshot.FilesServedToday);
         Assert.Contains("Reports/q1 & plan.pdf", snapshot.RecentFiles[0]);
