@@ -519,7 +519,7 @@ public partial class MainForm : Form
 
             form.Show(this);
         }
-        catch (System.Exception ex)
+        catch (Exception ex)
         {
             _logService.Error("Failed to show QR code.", ex);
             MessageBox.Show(T("msg_qr_failed"), T("msg_error"), MessageBoxButtons.OK, MessageBoxIcon.Error);

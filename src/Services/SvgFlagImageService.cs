@@ -4,7 +4,7 @@ using System.Xml.Linq;
 
 namespace DocumentServer.Windows.Services;
 
-public static partial class SvgFlagImageService
+public static class SvgFlagImageService
 {
     /// <summary>
     /// Flag files are drawn in a 32 by 24 user space; Load scales that to the requested size, so a
